@@ -1,0 +1,33 @@
+// The start: plays the game from its first scene, reading commands from standard input.
+using System;
+using System.IO;
+
+namespace Host
+{
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            string save = "save.txt";
+            int seed = 1;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--save")
+                    save = args[i + 1];
+                else if (args[i] == "--seed")
+                    seed = int.Parse(args[i + 1]);
+                else
+                {
+                    Console.Error.WriteLine("usage: example [--save FILE] [--seed N] < commands");
+                    return 2;
+                }
+            }
+            var game = new Game(Console.Out, seed, File.Exists(save) ? File.ReadAllLines(save) : new string[0]);
+            string line;
+            while (!game.quit && (line = Console.In.ReadLine()) != null)
+                game.Run(line);
+            File.WriteAllLines(save, game.SavedPrefs());
+            return 0;
+        }
+    }
+}
