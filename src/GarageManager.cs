@@ -266,10 +266,10 @@ public class GarageManager : MonoBehaviour
             string stats;
             string newStats = string.Empty;
             //Do for each character
-            for (int i = 0; i < characters.Length; i++)
+            for (int i = characters.Length - 1; i >= 0; i--)
             {
-                // Old per-hero stats were under "Char"+index. The new key is "Char"+(index+10), so
-                // old and new keys never collide.
+                // Old per-hero stats were under "Char"+index. The new key is "Char"+(index+10);
+                // going from the last hero down reads each old key before a new one replaces it.
                 stats = PlayerPrefs.GetString("Char" + i.ToString(), "999");
                 if (stats == "999")
                 {
