@@ -78,6 +78,7 @@ public class GameManager : MonoBehaviour
         movingText.GetComponent<MovingText>().canvas = canvas;
         coinsText.text = PlayerPrefs.GetString("Coins", "0");
         BGManager = FindObjectOfType<BGManager>();
+        BGManager.ScrollToLevel(level);
 
         audioSourceEnemy = gameObject.AddComponent<AudioSource>();
         musicPlayer = FindObjectOfType<MusicPlayer>();
