@@ -123,12 +123,7 @@ namespace Host
                 data.AddSkin(skin).SetAttachment(slot, name, new RegionAttachment(skin + " " + slot));
         }
 
-        static GameObject Sprite(string name, Transform parent = null, float x = 0, float y = 0)
-        {
-            GameObject go = Make.Obj(name, parent, x, y);
-            go.AddComponent<SpriteRenderer>().sprite = Make.Sprite(name);
-            return go;
-        }
+        static void AddShadow(string name, Transform parent) => Make.Obj(name, parent).AddComponent<SpriteRenderer>().sprite = Make.Sprite("shadow");
 
         // A shot that hurts the hero it touches: the hero reads its name.
         static GameObject EnemyShot(string name, int layer = 0) => Make.Prefab(name, go =>
@@ -253,13 +248,13 @@ namespace Host
             wolf.jumpingCollider.points = new[] { new Vector2(-1, 0.4f), new Vector2(1, 0.4f), new Vector2(0, 1.4f) };
             wolf.standingCollider.isTrigger = wolf.jumpingCollider.isTrigger = true;
             wolf.tracerPrefab = Make.ParticlesPrefab("Werewolf Tracer");
-            Sprite("Werewolf Shadow", go.transform);
+            AddShadow("Werewolf Shadow", go.transform);
         });
 
         static GameObject BuildDevil() => Make.Prefab("Devil", go =>
         {
-            Sprite("Devil Shadow", go.transform);
-            var devil = AddEnemy<Devil>(go, 60, 2, 2, 4, Data("IDLE 1", "SPAWN_ENEMY 0.8 spawnEnemy 0.4", "JUMP_BACK 0.6 jumpBack 0.3",
+            AddShadow("Devil Shadow", go.transform);
+            var devil = AddEnemy<Devil>(go, 600, 2, 2, 4, Data("IDLE 1", "SPAWN_ENEMY 0.8 spawnEnemy 0.4", "JUMP_BACK 0.6 jumpBack 0.3",
                 "ATTACK_1 0.8 spawnMeteors 0.4", "ATTACK_2 0.8 damageCharacter 0.4", "DEFLECT_STANCE_DOWN 1", "DEFLECT_STANCE_UP 1",
                 "DEFLECT_UP 0.3", "DEFLECT_DOWN 0.3", "DEFLECT_DOWN_NEXT 0.3", "DEFLECT_UP_NEXT 0.3", "DEAD 1.5"), "IDLE");
             devil.attackPosition = 0;
@@ -280,7 +275,7 @@ namespace Host
 
         static GameObject BuildPolitician() => Make.Prefab("Politician", go =>
         {
-            Sprite("Politician Shadow", go.transform);
+            AddShadow("Politician Shadow", go.transform);
             var politician = AddEnemy<Politician>(go, 500, 2, 1, 2, Data("START_ENGINE 1", "WALK 1", "START_BAD 1", "FLY 1", "FLY_COIN 0.5",
                 "WALK_COIN 0.5", "FREE_FALL 1"), "START_ENGINE");
             politician.attackPosition = -10;

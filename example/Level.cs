@@ -48,7 +48,7 @@ namespace Host
             GameObject plane = Make.Obj("Plane", null, -12);
             Make.Box(plane, 1, 20, true);
             LevelSpawner(level, Make.Image("Progress Bar", canvas.transform, 0, 4.5f));
-            LevelBackground();
+            LevelBackground(level);
         }
 
         // The panel shown on defeat (Dead, with the ad to continue) and on victory (Stars).
@@ -86,7 +86,8 @@ namespace Host
         static void LevelSpawner(int level, Image progressBar)
         {
             Spawner spawner = Make.Add<Spawner>("Spawner");
-            spawner.level = level;
+            // The boss level spends its long bar on the last pool; levelling up to 7 brings the devil.
+            spawner.level = level == BossLevel ? 6 : level;
             spawner.bossLevel = level == BossLevel;
             spawner.spawnDelay = 2;
             spawner.powerTickDelay = 15;
@@ -133,8 +134,9 @@ namespace Host
         };
 
         // Layers: 0 "Underground" and 2 "Ground" repeat (3 tiles of width 10), 1 the city that
-        // ends the level after 60 s of scrolling, 3 the static sky.
-        static void LevelBackground()
+        // ends the level after 60 s of scrolling (five times that on the boss level, as its
+        // spawner's bar), 3 the static sky.
+        static void LevelBackground(int level)
         {
             BGManager bg = Make.Add<BGManager>("Background");
             bg.groundSprites = new[] { Make.Sprite("ground 1"), Make.Sprite("ground 2"), Make.Sprite("ground 3") };
@@ -142,7 +144,7 @@ namespace Host
             bg.layers = new[]
             {
                 BGLayer(bg, "Underground", 2, -5.5f, 3, bg.undergroundSprites[0], true),
-                BGLayer(bg, "City", 1, 1, 4, Make.Sprite("city"), false, -60, 20),
+                BGLayer(bg, "City", 1, 1, 4, Make.Sprite("city"), false, level == BossLevel ? -300 : -60, 20),
                 BGLayer(bg, "Ground", 2, -4.5f, 3, bg.groundSprites[0], true),
                 BGLayer(bg, "Sky", 0, 2, 1, Make.Sprite("sky"), false, -1),
             };
