@@ -6,30 +6,12 @@ using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Play;
 
 namespace Tests
 {
     public class EnemyTests
     {
-        // From boot through the Launch Screen, the Garage and Level Selection into "Scene N".
-        static Play Level(int level, params string[] prefs)
-        {
-            var play = new Play(prefs);
-            play.Do("wait 3", "click", "wait 2", "click Play", "wait 1", "click \"Level " + level + "\"", "wait 1");
-            Assert.Equal("Scene " + level, play.Scene);
-            return play;
-        }
-
-        // Lets the game run, a tenth of a second at a time, until the condition holds.
-        static void Until(Play play, Func<bool> condition, float seconds, Func<string> why = null)
-        {
-            for (float t = 0; t < seconds && !condition(); t += 0.1f)
-                play.Do("wait 0.1");
-            Assert.True(condition(), "not within " + seconds + " s " + why?.Invoke());
-        }
-
-        static T[] All<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();
-
         static string Anim(Component c) => c.GetComponent<SkeletonAnimation>().AnimationName;
 
         static Spine.Skeleton Skeleton(Component c) => c.GetComponent<SkeletonAnimation>().skeleton;
@@ -37,8 +19,6 @@ namespace Tests
         static float Bar(Component hpBar) => hpBar.transform.localScale.x;
 
         static bool Shown(string text) => All<Text>().Any(t => t.text == text);
-
-        static string Pref(Play play, string key) => play.game.SavedPrefs().FirstOrDefault(p => p.StartsWith(key + "="))?.Substring(key.Length + 1);
 
         // Follows the bodies whose names start with one of the names, and adds to hits the names of
         // those that vanished where the hero stands.
@@ -348,7 +328,7 @@ namespace Tests
             Assert.True(summoned && meteors && deflected);
             Assert.Superset(new HashSet<string> { "SPAWN_ENEMY", "ATTACK_1", "ATTACK_2", "DEAD" }, animations);
             Assert.True(leadBar < 1, "the tongue hurts the lead hero");
-            Assert.Equal("1", Pref(play, "ShowWho"));
+            Assert.Equal("1", Pref("ShowWho"));
             Assert.Contains("achievement: ACHIEVEMENT_ID_DEVIL", play.output.ToString());
             Assert.EndsWith("music: win\n", play.output.ToString().Replace("\r", ""));
 
@@ -357,9 +337,9 @@ namespace Tests
             play.Do("wait 0.1");
             Assert.All(All<Enemy>(), e => Assert.Same(devil, e));
             Until(play, () => All<Character>().All(c => Anim(c) == "UP"), 9);
-            Until(play, () => Pref(play, "Level") == "8", 3);
+            Until(play, () => Pref("Level") == "8", 3);
             Assert.True(game.stars.activeInHierarchy);
-            Assert.Equal("1", Pref(play, "ShowWho"));
+            Assert.Equal("1", Pref("ShowWho"));
             play.NoErrors();
         }
     }

@@ -3,34 +3,13 @@ using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Play;
 
 namespace Tests
 {
     public class LevelTests
     {
-        // From boot through the Launch Screen, the Garage and Level Selection into "Scene N".
-        static Play Level(int level, params string[] prefs) => Enter(new Play(prefs), level);
-
-        static Play Enter(Play play, int level)
-        {
-            play.Do("wait 3", "click", "wait 2", "click Play", "wait 1", "click \"Level " + level + "\"", "wait 1");
-            Assert.Equal("Scene " + level, play.Scene);
-            return play;
-        }
-
-        static string Pref(Play play, string key) => play.game.SavedPrefs().FirstOrDefault(p => p.StartsWith(key + "="))?.Substring(key.Length + 1);
-
         static string[] Save(string squad, params string[] more) => new[] { "Plays=3", "Squad=" + squad, "Owned=" + squad }.Concat(more).ToArray();
-
-        // Lets the game run until the condition holds, failing after the given seconds.
-        static void Until(Play play, System.Func<bool> done, float seconds)
-        {
-            for (float t = 0; !done(); t += 0.1f)
-            {
-                Assert.True(t < seconds, "not within " + seconds + " s");
-                play.Do("wait 0.1");
-            }
-        }
 
         static Enemy[] Enemies() => Object.FindObjectsOfType<Enemy>().Where(e => !(e is FlyingCoin) && !(e is Heart)).ToArray();
 
@@ -71,12 +50,12 @@ namespace Tests
             play.Do("wait 4.2");
             int stars = Enumerable.Range(1, 3).Count(i => Game.Find("Star " + i).GetComponent<Image>().enabled);
             Assert.InRange(stars, 2, 3);
-            Assert.Equal(stars.ToString(), Pref(play, "StarsLevel1"));
-            Assert.Equal(coins.ToString(), Pref(play, "Coins"));
-            Assert.Equal("2", Pref(play, "Level"));
-            Assert.Equal("1", Pref(play, "ShowRate"));
-            Assert.StartsWith("101010", Pref(play, "Char10"));
-            Assert.True(int.Parse(Pref(play, "Char10").Substring(6)) > 1000);
+            Assert.Equal(stars.ToString(), Pref("StarsLevel1"));
+            Assert.Equal(coins.ToString(), Pref("Coins"));
+            Assert.Equal("2", Pref("Level"));
+            Assert.Equal("1", Pref("ShowRate"));
+            Assert.StartsWith("101010", Pref("Char10"));
+            Assert.True(int.Parse(Pref("Char10").Substring(6)) > 1000);
             play.NoErrors();
         }
 
@@ -86,10 +65,10 @@ namespace Tests
             var play = Level(1, Save("10"));
             play.Do("key F", "click Restart", "wait 1");
             Assert.Equal("Level Selection", play.Scene);
-            Assert.Equal("4", Pref(play, "Plays"));
+            Assert.Equal("4", Pref("Plays"));
             play.Do("click \"Level 1\"", "wait 1", "key F", "click Menu", "wait 1");
             Assert.Equal("Garage", play.Scene);
-            Assert.Equal("5", Pref(play, "Plays"));
+            Assert.Equal("5", Pref("Plays"));
             play.Do("click Play", "wait 1", "click \"Level 1\"", "wait 1", "key Escape");
             Assert.EndsWith("quit\n", play.output.ToString().Replace("\r", ""));
             play.NoErrors();
@@ -155,7 +134,7 @@ namespace Tests
             play.Do("keydown Space");
             Until(play, () => Shown(play, "Stars: Level complete"), 50);
             Assert.True(Play.Find<BGManager>().end);
-            Assert.Equal("2", Pref(play, "Level"));
+            Assert.Equal("2", Pref("Level"));
             play.NoErrors();
         }
 

@@ -3,22 +3,12 @@ using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Play;
 
 namespace Tests
 {
     public class MenuTests
     {
-        // From boot through the Launch Screen into the Garage, as a player gets there.
-        static Play Garage(params string[] prefs)
-        {
-            var play = new Play(prefs);
-            play.Do("wait 3", "click", "wait 2");
-            Assert.Equal("Garage", play.Scene);
-            return play;
-        }
-
-        static string Pref(string key) => PlayerPrefs.GetString(key, null);
-
         static string Text(string name) => Play.Text(name);
 
         static Vector3 At(string name) => Game.Find(name).transform.position;
