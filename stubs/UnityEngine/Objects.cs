@@ -147,11 +147,13 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            // A UI graphic lives on a rect transform, which takes the place of the plain one.
+            if ((type == typeof(RectTransform) || typeof(UI.Graphic).IsAssignableFrom(type)) && !(transform is RectTransform))
+                transform.ReplaceWith(new RectTransform());
+            if (typeof(Transform).IsAssignableFrom(type))
+                return transform;
             var component = (Component)Activator.CreateInstance(type);
             Cloner.Defaults(component);
-            // A UI graphic lives on a rect transform, which takes the place of the plain one.
-            if (component is UI.Graphic && !(transform is RectTransform))
-                transform.ReplaceWith(new RectTransform());
             Attach(component);
             if (!isPrefab)
                 PlayerLoop.Wake(this);
