@@ -16,8 +16,6 @@ namespace Host
         // 5 Spider, 6 Mosquito, 7 Gargoyle, 8 Werewolf. Walkers start on the ground (y -3.85), the
         // rocket zombie above y -3.7 (it blows up below), the flyers in the air.
         public static GameObject[] EnemyKinds;
-        // The devil enters "Scene 7" at once (Spawner level 7) and turns spawning off, but StartGame
-        // turns it back on after the fade: that scene's Spawner must hold no waves of its own.
         public static GameObject Heart, Politician, Devil;
         static GameObject deathParticles;
 
