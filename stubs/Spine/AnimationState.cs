@@ -152,8 +152,6 @@ public class TrackEntry {
 	/// <summary>For a queued entry: the previous entry's TrackTime at which this one starts. For a current one:
 	/// seconds left before it starts.</summary>
 	public float Delay { get; set; }
-	/// <summary>The entry queued after this one, or null.</summary>
-	public TrackEntry Next { get { return next; } }
 
 	override public string ToString () {
 		return Animation.Name;
