@@ -39,12 +39,6 @@ namespace UnityEngine
             return original is Component oc ? (T)(object)copy.GetComponent(oc.GetType()) : (T)(object)copy;
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            Transform t = original is Component c ? c.transform : ((GameObject)(object)original).transform;
-            return Instantiate(original, t.position, t.rotation);
-        }
-
         public static void Destroy(Object obj, float t = 0f)
         {
             if (obj)
@@ -80,20 +74,14 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
 
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             isPrefab = PlayerLoop.buildingPrefabs;
-            transform = Array.IndexOf(components, typeof(RectTransform)) >= 0 ? new RectTransform() : new Transform();
-            Attach(transform);
+            Attach(new Transform());
             if (!isPrefab)
                 PlayerLoop.objects.Add(this);
-            foreach (Type type in components)
-                if (!typeof(Transform).IsAssignableFrom(type))
-                    AddComponent(type);
         }
-
-        public GameObject() : this("New Game Object") { }
 
         internal GameObject(string name, bool isPrefab)
         {
