@@ -252,7 +252,7 @@ namespace Host
         static GameObject BuildDevil() => Make.Prefab("Devil", go =>
         {
             AddShadow("Devil Shadow", go.transform);
-            var devil = AddEnemy<Devil>(go, 600, 2, 2, 4, Data("IDLE 1", "SPAWN_ENEMY 0.8 spawnEnemy 0.4", "JUMP_BACK 0.6 jumpBack 0.3",
+            var devil = AddEnemy<Devil>(go, 60, 2, 2, 4, Data("IDLE 1", "SPAWN_ENEMY 0.8 spawnEnemy 0.4", "JUMP_BACK 0.6 jumpBack 0.3",
                 "ATTACK_1 0.8 spawnMeteors 0.4", "ATTACK_2 0.8 damageCharacter 0.4", "DEFLECT_STANCE_DOWN 1", "DEFLECT_STANCE_UP 1",
                 "DEFLECT_UP 0.3", "DEFLECT_DOWN 0.3", "DEFLECT_DOWN_NEXT 0.3", "DEFLECT_UP_NEXT 0.3", "DEAD 1.5"), "IDLE");
             devil.attackPosition = 0;

@@ -108,13 +108,14 @@ namespace Host
                     spawnOffset = new Vector3(1.5f, 0),
                 };
             // Each pool brings its kinds in; pools 1 to 5 run out at the top budget (35), which
-            // moves the Spawner on to the next pool; pool 6 goes on.
+            // moves the Spawner on to the next pool; pool 6 goes on, on the boss level with the
+            // walkers of the first pool until the devil.
             spawner.wavesData = WavePool(1, 0, 1);
             spawner.level2Waves = WavePool(2, 2, 6);
             spawner.level3Waves = WavePool(3, 3, 7);
             spawner.level4Waves = WavePool(4, 5, 4);
             spawner.level5Waves = WavePool(5, 8, 7);
-            spawner.level6Waves = WavePool(6, 8, 3, 35);
+            spawner.level6Waves = level == BossLevel ? WavePool(6, 0, 1, 35) : WavePool(6, 8, 3, 35);
         }
 
         static Spawner.WaveData[] WavePool(int pool, int a, int b, int lastBudget = 25) => new[]

@@ -299,7 +299,7 @@ namespace Tests
         [Fact]
         public void FromTheFifthPlayTheDevilFightsWithSummonsMeteorsAndTongueDeflectsAndDiesIntoTheAngelEnding()
         {
-            var play = Level(7, "Plays=5", "Level=7", "Owned=101112", "Squad=101112", "Char10=2020201900", "Char11=2020201900", "Char12=2020201900");
+            var play = Level(7, "Plays=5", "Level=7", "Owned=101112", "Squad=101112");
             Until(play, () => Play.Find<Devil>() != null, 240);
             Devil devil = Play.Find<Devil>();
             GameManager game = Play.Find<GameManager>();
