@@ -529,7 +529,7 @@ public class GameManager : MonoBehaviour
 
             foreach (Skull skull in FindObjectsOfType<Skull>())
             {
-                Destroy(skull);
+                Destroy(skull.gameObject);
             }
 
             gameOverPanel.SetActive(false);
@@ -1149,7 +1149,7 @@ public class GameManager : MonoBehaviour
         fireflyCount = charString.Substring(4, 2);
         xp = int.Parse(charString.Substring(6, 4)) - 1000;
 
-        // XP earned this run is added to every squad member in full, not split between them.
+        // XP earned since the last save is added to every squad member in full, not split between them.
         PlayerPrefs.SetString("Char" + charId, duckCount + ratCount + fireflyCount + (xp + XP + 1000).ToString());
 
         if (squad.Length > 2)
@@ -1177,6 +1177,9 @@ public class GameManager : MonoBehaviour
 
             PlayerPrefs.SetString("Char" + charId, duckCount + ratCount + fireflyCount + (xp + XP + 1000).ToString());
         }
+
+        // The run's XP is now stored, so a later save (the devil's end, then LevelDone) adds only what comes after.
+        XP = 0;
     }
 
 

@@ -329,6 +329,8 @@ namespace Tests
             Assert.Superset(new HashSet<string> { "SPAWN_ENEMY", "ATTACK_1", "ATTACK_2", "DEAD" }, animations);
             Assert.True(leadBar < 1, "the tongue hurts the lead hero");
             Assert.Equal("1", Pref("ShowWho"));
+            string saved = Pref("Char10");
+            Assert.True(int.Parse(saved.Substring(6)) > 1000, "the run's XP is saved as the devil dies");
             Assert.Contains("achievement: ACHIEVEMENT_ID_DEVIL", play.output.ToString());
             Assert.EndsWith("music: win\n", play.output.ToString().Replace("\r", ""));
 
@@ -340,6 +342,7 @@ namespace Tests
             Until(play, () => Pref("Level") == "8", 3);
             Assert.True(game.stars.activeInHierarchy);
             Assert.Equal("1", Pref("ShowWho"));
+            Assert.Equal(saved, Pref("Char10"));
             play.NoErrors();
         }
     }

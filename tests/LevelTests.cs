@@ -303,10 +303,15 @@ namespace Tests
         [Fact]
         public void WatchingTheAdClearsTheStageAndRespawnsTheSquad()
         {
-            var play = Level(6, Save("10", "Level=6"));
-            play.Do("aim -4 4");
+            var play = Level(3, Save("10", "Level=3"));
+            play.Do("wait 8", "aim -4 4");
             Until(play, () => Game.Find("Watch Ad") != null, 40);
+            GameObject[] skulls = All<Skull>("Skull").Select(s => s.gameObject).ToArray();
+            Assert.NotEmpty(skulls);
+            // The XP saved at the fall, plus the kills of the clearing: the whole run's XP, saved once.
+            int xp = int.Parse(Pref("Char10").Substring(6)) + Play.All<Enemy>().Where(e => e.countDeath).Sum(e => e.xp);
             play.Do("release", "click Watch Ad", "wait 0.1");
+            Assert.All(skulls, skull => Assert.False(skull));
             Assert.Contains("ad shown: rewardedVideo", play.output.ToString());
             Assert.Null(Game.Find("Game Over"));
             Assert.Empty(Enemies());
@@ -314,6 +319,8 @@ namespace Tests
             Assert.False(soldier.IsDamaged());
             Assert.Equal("Playing", Play.Find<GameManager>().gameState);
             Assert.EndsWith("music: waves\n", play.output.ToString().Replace("\r", ""));
+            play.Do("key F");
+            Assert.Equal(xp, int.Parse(Pref("Char10").Substring(6)));
             play.NoErrors();
         }
     }
