@@ -23,14 +23,14 @@ namespace Host
         bool signedIn;
         string music = "";
 
-        public Game(TextWriter output, int seed, IEnumerable<string> savedPrefs)
+        public Game(TextWriter output, int seed, IEnumerable<string> savedPrefs, int width = 1920, int height = 1080)
         {
             this.output = output;
             PlayerLoop.Reset();
             PlayerPrefs.Load(savedPrefs);
             UnityEngine.Random.InitState(seed);
-            Screen.width = 1920;
-            Screen.height = 1080;
+            Screen.width = width;
+            Screen.height = height;
             PlayGamesPlatform.Instance.SignOut();
             PlayGamesPlatform.Instance.Reports.Clear();
             Social.Active = null;

@@ -12,7 +12,7 @@ namespace Host
         // Heroes playing their intro and shooting on its events; after a second a tap fades out to the Garage.
         static void LaunchScreen()
         {
-            Make.Camera();
+            Make.Camera().gameObject.AddComponent<CameraSetup>();
             GameObject bullet = Make.Prefab("Bullet", go =>
             {
                 go.AddComponent<SpriteRenderer>().sprite = Make.Sprite("bullet");
@@ -188,7 +188,7 @@ namespace Host
         // Seven level buttons, each holding its three stars, the arrows between them, and the way back.
         static void LevelSelection()
         {
-            Make.Camera();
+            Make.Camera().gameObject.AddComponent<CameraSetup>();
             Transform ui = Make.Canvas().transform;
             GameObject go = Make.Obj("LevelManager");
             go.AddComponent<AudioSource>();

@@ -103,7 +103,12 @@ namespace Tests
         {
             var play = new Play(Save("10"));
             Screen.width = 1440;
-            Enter(play, 1);
+            play.Do("wait 3", "click", "wait 2");
+            Assert.Equal(6.8f, Camera.main.orthographicSize);
+            play.Do("click Play", "wait 1");
+            Assert.Equal("Level Selection", play.Scene);
+            Assert.Equal(5.98f, Camera.main.orthographicSize);
+            play.Do("click \"Level 1\"", "wait 1");
             Assert.Equal(5.98f, Camera.main.orthographicSize);
             play.NoErrors();
         }
