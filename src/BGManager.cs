@@ -74,9 +74,9 @@ public class BGManager : MonoBehaviour
                         if (layers[i].name == "Ground")
                         {
                             int r = Random.Range(0, groundSprites.Length);
-                            // Rerolls until the sprite differs from the previous one; with a
-                            // single ground sprite this loop never ends.
-                            while (r == lastGroundSprite)
+                            // Rerolls until the sprite differs from the previous one, unless
+                            // there is only one ground sprite.
+                            while (r == lastGroundSprite && groundSprites.Length > 1)
                                 r = Random.Range(0, groundSprites.Length);
                             lastGroundSprite = r;
                             layers[i].layerObject.transform.GetChild(o).GetComponent<SpriteRenderer>().sprite = 
@@ -85,7 +85,7 @@ public class BGManager : MonoBehaviour
                         else if (layers[i].name == "Underground")
                         {
                             int r = Random.Range(0, undergroundSprites.Length);
-                            while (r == lastUndergroundSprite)
+                            while (r == lastUndergroundSprite && undergroundSprites.Length > 1)
                                 r = Random.Range(0, undergroundSprites.Length);
                             lastUndergroundSprite = r;
                             layers[i].layerObject.transform.GetChild(o).GetComponent<SpriteRenderer>().sprite =

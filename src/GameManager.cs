@@ -715,10 +715,12 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            // devil and politician are cleared each frame and end up holding the last enemy's
-            // components, which the checks after the loop read.
+            // devil and politician are cleared each frame; the loop checks each enemy's own
+            // components, and the checks after it read the devil and politician found, if any.
             devil = null;
             politician = null;
+            Devil foundDevil = null;
+            Politician foundPolitician = null;
 
             //Level is still going, stop when enemies get close enough
             BGManager.scrolling = true;
@@ -729,6 +731,7 @@ public class GameManager : MonoBehaviour
                 politician = enemy.GetComponent<Politician>();
                 if (devil)
                 {
+                    foundDevil = devil;
                     // The devil halts scrolling a little inside the right edge at x 6.45 and
                     // starts attacking; the politician only escapes and does not stop the scroll.
                     if (enemy.transform.position.x < 6.45f)
@@ -741,6 +744,7 @@ public class GameManager : MonoBehaviour
 
                 if (politician)
                 {
+                    foundPolitician = politician;
                     if (enemy.transform.position.x < 6.4f)
                     {
                         politician.StartEscaping();
@@ -762,6 +766,8 @@ public class GameManager : MonoBehaviour
                     }
                 }
             }
+            devil = foundDevil;
+            politician = foundPolitician;
 
             if (politician && !BGManager.scrolling)
             {
@@ -1141,8 +1147,8 @@ public class GameManager : MonoBehaviour
         charId = int.Parse(squad.Substring(0, 2));
 
         // Upgrade counts are copied as written and only the XP field changes. With 25 stored XP
-        // and 40 earned the tail becomes "1065"; once stored XP passes 8999 the field gets five
-        // digits and the fixed offsets no longer line up.
+        // and 40 earned the tail becomes "1065"; stored XP stops at 8999 so the field keeps its
+        // four digits and the fixed offsets line up.
         charString = PlayerPrefs.GetString("Char" + charId, "1010101000");
         duckCount = charString.Substring(0, 2);
         ratCount = charString.Substring(2, 2);
@@ -1150,7 +1156,7 @@ public class GameManager : MonoBehaviour
         xp = int.Parse(charString.Substring(6, 4)) - 1000;
 
         // XP earned since the last save is added to every squad member in full, not split between them.
-        PlayerPrefs.SetString("Char" + charId, duckCount + ratCount + fireflyCount + (xp + XP + 1000).ToString());
+        PlayerPrefs.SetString("Char" + charId, duckCount + ratCount + fireflyCount + (Mathf.Min(xp + XP, 8999) + 1000).ToString());
 
         if (squad.Length > 2)
         {
@@ -1162,7 +1168,7 @@ public class GameManager : MonoBehaviour
             fireflyCount = charString.Substring(4, 2);
             xp = int.Parse(charString.Substring(6, 4)) - 1000;
 
-            PlayerPrefs.SetString("Char" + charId, duckCount + ratCount + fireflyCount + (xp + XP + 1000).ToString());
+            PlayerPrefs.SetString("Char" + charId, duckCount + ratCount + fireflyCount + (Mathf.Min(xp + XP, 8999) + 1000).ToString());
         }
 
         if (squad.Length > 4)
@@ -1175,7 +1181,7 @@ public class GameManager : MonoBehaviour
             fireflyCount = charString.Substring(4, 2);
             xp = int.Parse(charString.Substring(6, 4)) - 1000;
 
-            PlayerPrefs.SetString("Char" + charId, duckCount + ratCount + fireflyCount + (xp + XP + 1000).ToString());
+            PlayerPrefs.SetString("Char" + charId, duckCount + ratCount + fireflyCount + (Mathf.Min(xp + XP, 8999) + 1000).ToString());
         }
 
         // The run's XP is now stored, so a later save (the devil's end, then LevelDone) adds only what comes after.

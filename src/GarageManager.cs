@@ -11,7 +11,7 @@ public class GarageManager : MonoBehaviour
     public CharacterData[] characters;
     public int slotUnlockPrice = 500;
     public int heroUnlockPrice = 900;
-    int unlockedSlots = 2;
+    int unlockedSlots = 0;
 
     //Level XP
     public int[] upgradePricesTab;
@@ -1129,8 +1129,8 @@ public class GarageManager : MonoBehaviour
             string levelText = "LEVEL " + GetLevel(currentCharacter);
             string xpText = "XP " + GetCharacterLevelXP(currentCharacter).ToString() + "/" + GetLevelXP(currentCharacter);
             // Bar fill is XP within the level divided by that level's requirement, so 50 of 200
-            // gives 0.25.
-            float size = (float)GetCharacterLevelXP(currentCharacter) / (float)GetLevelXP(currentCharacter);
+            // gives 0.25. Past the last table entry the requirement is 0 and the bar is full.
+            float size = GetLevelXP(currentCharacter) > 0 ? (float)GetCharacterLevelXP(currentCharacter) / (float)GetLevelXP(currentCharacter) : 1;
             Vector3 levelSize = new Vector3(size, 1, 1);
 
             squadSlots[selectedSquadSlot].heroLevel.text = levelText;
@@ -1343,14 +1343,14 @@ public class GarageManager : MonoBehaviour
     void Play()
     {
         string playerPrefs = string.Empty;
-        // Slots are written from slot 2 down, the same order LoadSquad reads. Only owned heroes
-        // are saved.
-        for (int i = 0; i <= unlockedSlots; i++)
+        // Slots are written from slot 2 down, the same order LoadSquad reads. Each slot saves the
+        // owned hero it keeps, even while it previews an unowned one.
+        for (int i = 0; i < squadSlots.Length; i++)
         {
             selectedSquadSlot = 2-i;
-            if (squadSlots[selectedSquadSlot].characterNumber != -1)
+            if (squadSlots[selectedSquadSlot].selectedCharacter != -1)
             {
-                if (characters[squadSlots[selectedSquadSlot].characterNumber].owned)
+                if (characters[squadSlots[selectedSquadSlot].selectedCharacter].owned)
                 {
                     playerPrefs += (squadSlots[selectedSquadSlot].selectedCharacter + 10).ToString();
                 }

@@ -366,7 +366,7 @@ public class Projectile : MonoBehaviour
 			//generating new hit list of enemies
 			if (!hitList.Contains (hitEnemy)) 
 			{
-				if (AoE)
+				if (AoE && hit)
 				{
 					hitEnemy.TakeDamage (damage, pushing);
 				}
@@ -382,8 +382,6 @@ public class Projectile : MonoBehaviour
 
 		if (!hit) 
 		{
-			// An AoE projectile that has not yet hit deals damage twice on first contact, once
-			// above and once here.
 			hitEnemy.TakeDamage (damage, pushing, transform.position);
 
 			//breaks the POTION in place instead of destroying it on impact without damage

@@ -91,9 +91,10 @@ public class SceneTransition : MonoBehaviour {
     {
         faderAlpha += transitionSpeed * Time.deltaTime;
         faderColor.a = faderAlpha;
-        fader.color = faderColor;
-        // A tap needs a fader assigned, since FadeOut writes to it. Load is called every frame
-        // until the new scene replaces this one.
+        if (fader != null)
+            fader.color = faderColor;
+        // Without a fader the fade runs unseen. Load is called every frame until the new scene
+        // replaces this one.
         if (faderAlpha >= 1f)
         {
             SceneManager.LoadScene(nextScene);

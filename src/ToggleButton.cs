@@ -86,7 +86,14 @@ public class ToggleButton : MonoBehaviour
                 achievement.loginButton = this;
                 if (achievement.IsSignedIn())
                 {
-                    spriteRenderer.sprite = spriteOn;
+                    if (spriteRenderer != null)
+                    {
+                        spriteRenderer.sprite = spriteOn;
+                    }
+                    else
+                    {
+                        image.sprite = spriteOn;
+                    }
                 }
             }
         }

@@ -106,6 +106,7 @@ public class Werewolf : Enemy {
 		GameObject dPrefab = (GameObject)Instantiate(deathParticles, transform.position + Vector3.up * 1.5f, Quaternion.Euler(0, 180, 0));
 		gameManager.DestroyObject(dPrefab, dPrefab.GetComponent<ParticleSystem>().main.duration);
 		Destroy(shadow);
+		Destroy(tracer);
 	}
 
 	public override void ProcessEvent (string eventString) {

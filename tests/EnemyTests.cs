@@ -197,6 +197,10 @@ namespace Tests
                     shotFromLine |= Anim(zombie) == "ATACK" && zombie.transform.position.x <= zombie.attackPosition;
                 return leapt && bit && jumpedBack && shotFromLine && hits.Count == 2;
             }, 30, () => $"{leapt} {bit} {jumpedBack} {shotFromLine} {string.Join(",", hits)}");
+            foreach (Werewolf wolf in All<Werewolf>())
+                wolf.TakeDamage(1000, false);
+            play.Do("wait 0.1");
+            Assert.DoesNotContain(All<ParticleSystem>(), p => p.name.StartsWith("Werewolf Tracer"));
             play.NoErrors();
         }
 
@@ -275,6 +279,22 @@ namespace Tests
             Assert.DoesNotContain("YOUR_POLITICIAN_ACHIEVEMENT_ID", play.output.ToString());
             Assert.EndsWith("music: politician\nmusic: waves\n", play.output.ToString().Replace("\r", ""));
             Assert.True(spawner.spawning);
+            play.NoErrors();
+        }
+
+        [Fact]
+        public void APoliticianTakesOffWhenEnemiesThatCameAfterHimHoldUpTheSquad()
+        {
+            var play = Level(1, "Plays=3");
+            Spawner spawner = Play.Find<Spawner>();
+            spawner.SpawnPolitician();
+            play.Do("wait 0.1");
+            Politician politician = Play.Find<Politician>();
+            Until(play, () => Anim(politician) == "WALK", 5);
+            spawner.SpawnRat(new Vector3(0.5f, -3.85f));
+            play.Do("wait 0.1");
+            Assert.False(Play.Find<BGManager>().scrolling);
+            Assert.Equal("START_ENGINE", Anim(politician));
             play.NoErrors();
         }
 

@@ -41,7 +41,7 @@ namespace Tests
         [Fact]
         public void KeyFFinishesTheLevelWithStarsCoinsLevelRateAndXPSaved()
         {
-            var play = Level(1, Save("10", "Coins=120", "StarsLevel1=1", "ShowRate=2"));
+            var play = Level(1, Save("1011", "Coins=120", "StarsLevel1=1", "ShowRate=2", "Char11=1010109999"));
             Until(play, () => Play.Text("Coins") != "120", 20);
             play.Do("key F", "show");
             int coins = int.Parse(Play.Text("Coins"));
@@ -56,6 +56,7 @@ namespace Tests
             Assert.Equal("1", Pref("ShowRate"));
             Assert.StartsWith("101010", Pref("Char10"));
             Assert.True(int.Parse(Pref("Char10").Substring(6)) > 1000);
+            Assert.Equal("1010109999", Pref("Char11"));
             play.NoErrors();
         }
 
@@ -224,6 +225,16 @@ namespace Tests
             Assert.True(shell.transform.position.y > 4);
             Assert.True(shell.velocity.y < -10);
             play.Do("release");
+            play.NoErrors();
+        }
+
+        [Fact]
+        public void AnArtilleryShellHurtsTheEnemyItLandsOnOnce()
+        {
+            var play = Level(1, Save("15"));
+            Enemy hurt = null;
+            Until(play, () => (hurt = Enemies().FirstOrDefault(e => e.HPBar.transform.localScale.x < 1)) != null, 30);
+            Assert.Equal(1 - All<Projectile>("Shell")[0].damage / hurt.maxHP, hurt.HPBar.transform.localScale.x, 3);
             play.NoErrors();
         }
 

@@ -187,12 +187,15 @@ namespace Tests
         [Fact]
         public void PlaySavesTheSquadAndEveryHeroAndGoesToLevelSelection()
         {
-            var play = Garage();
+            var play = Garage("Owned=1011", "Squad=1011", "Char10=1010101950");
+            Assert.Equal(1, Game.Find("Level Bar").transform.localScale.x);
+            play.Do("click \"Arrow Right\"");
+            Assert.Equal("800", Text("Price"));
             play.Do("click Play", "wait 1");
             Assert.Equal("Level Selection", play.Scene);
-            Assert.Equal("10", Pref("Squad"));
+            Assert.Equal("1011", Pref("Squad"));
             for (int id = 10; id < 22; id++)
-                Assert.Equal("1010101000", Pref("Char" + id));
+                Assert.Equal(id == 10 ? "1010101950" : "1010101000", Pref("Char" + id));
             play.NoErrors();
         }
 

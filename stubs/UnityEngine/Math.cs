@@ -167,6 +167,7 @@ namespace UnityEngine
 
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Abs(float f) => Math.Abs(f);
+        public static int Min(int a, int b) => Math.Min(a, b);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
         public static float Repeat(float t, float length) => t - (float)Math.Floor(t / length) * length;
