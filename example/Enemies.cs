@@ -278,6 +278,7 @@ namespace Host
                 "WALK_COIN 0.5", "FREE_FALL 1"), "START_ENGINE");
             politician.attackPosition = -10;
             politician.rotationSpeed = 180;
+            politician.coinsAmountDeath = 5;
             politician.rotationPoint = Make.Obj("Rotation Point", go.transform, 0, 1);
             politician.rotationPoint.AddComponent<Rigidbody2D>().gravityScale = 0;
             politician.jetpackFX = Make.Particles("Jetpack", go.transform);

@@ -90,11 +90,12 @@ public class Character : MonoBehaviour
 		audioSource = GetComponent<AudioSource>();
 		gameManager = FindObjectOfType<GameManager>();
 		// These heroes fire on Spine "SHOOT" or "HIT" events instead of directly from Update.
-		// Aghora subscribes below and the launch screen above, so one hero can be subscribed twice
-		// and run Event twice per event.
+		// Aghora subscribes below; a subscription made on the launch screen above is dropped first,
+		// so Event runs once per event.
 		if (name.Contains("Doctor") || name.Contains("Archer") || name.Contains("Artillery") ||
 		    name.Contains("Impaler") || name.Contains("Bear") || name.Contains("Wizard"))
 		{
+			skelAnimation.state.Event -= Event;
 			skelAnimation.state.Event += Event;
 		}
 		// Child 1 must be the shadow and child 0 is hidden on death, so the child order of the
@@ -103,6 +104,7 @@ public class Character : MonoBehaviour
 		if (name.Contains("Aghora"))
 		{
 			laserLine = FindObjectOfType<LineRenderer>();
+			skelAnimation.state.Event -= Event;
 			skelAnimation.state.Event += Event;
 		}
 		if (HPBar != null)

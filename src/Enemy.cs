@@ -132,7 +132,7 @@ public class Enemy : MonoBehaviour {
 			if (invincible) {
 				// An invincible enemy turns the projectile 90 to 160 degrees and stops it homing.
 				// The zero-damage call still flashes the bar.
-				other.transform.localRotation = Quaternion.Euler (0, 0, other.transform.localRotation.z + UnityEngine.Random.Range (90, 160));
+				other.transform.localRotation = Quaternion.Euler (0, 0, other.transform.localRotation.eulerAngles.z + UnityEngine.Random.Range (90, 160));
 				proj.MoveForward ();
 				proj.homing = false;
 				TakeDamage (0, false, proj.transform.position);

@@ -277,7 +277,7 @@ public class Politician : Enemy {
     {
         GameObject coin;
         float velX, velY;
-        for(int i = 0; i<5; i++)
+        for(int i = 0; i<coinsAmountDeath; i++)
         {
             coin = Instantiate(coinPrefab, transform.position, Quaternion.identity);
             velX = Random.Range(2f, 4f);
@@ -291,6 +291,7 @@ public class Politician : Enemy {
         gameManager.PoliticianGone();
         FindObjectOfType<Achievements>().UnlockAchievement("YOUR_POLITICIAN_ACHIEVEMENT_ID");
         Destroy(shadow);
+        Destroy(rotationPoint);
     }
 
     float startCD;

@@ -50,9 +50,9 @@ public class Projectile : MonoBehaviour
 	{
 		if (!initialized) 
 		{
-			// Travel is along local X, with Z left as speed too; rotating by localRotation then
-			// clamping to speed keeps the final velocity no longer than speed.
-			speedVector = new Vector3 (speed, 0f, speed);
+			// Travel is along local X; rotating by localRotation then clamping to speed keeps the
+			// final velocity no longer than speed.
+			speedVector = new Vector3 (speed, 0f, 0f);
 			spriteRenderer = GetComponent<SpriteRenderer> ();
 			rigidBody = GetComponent<Rigidbody2D> ();
 			boxCollider = GetComponent<BoxCollider2D> ();
