@@ -715,10 +715,8 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            // devil and politician are cleared each frame; the loop checks each enemy's own
-            // components, and the checks after it read the devil and politician found, if any.
-            devil = null;
-            politician = null;
+            // The loop checks each enemy's own devil and politician components; the checks after
+            // it read the devil and politician found, if any, or null.
             Devil foundDevil = null;
             Politician foundPolitician = null;
 

@@ -1130,7 +1130,8 @@ public class GarageManager : MonoBehaviour
             string xpText = "XP " + GetCharacterLevelXP(currentCharacter).ToString() + "/" + GetLevelXP(currentCharacter);
             // Bar fill is XP within the level divided by that level's requirement, so 50 of 200
             // gives 0.25. Past the last table entry the requirement is 0 and the bar is full.
-            float size = GetLevelXP(currentCharacter) > 0 ? (float)GetCharacterLevelXP(currentCharacter) / (float)GetLevelXP(currentCharacter) : 1;
+            int levelXP = GetLevelXP(currentCharacter);
+            float size = levelXP > 0 ? (float)GetCharacterLevelXP(currentCharacter) / (float)levelXP : 1;
             Vector3 levelSize = new Vector3(size, 1, 1);
 
             squadSlots[selectedSquadSlot].heroLevel.text = levelText;
