@@ -570,7 +570,7 @@ public class Character : MonoBehaviour
 				deathLight.descending = true;
 			}
 			// HP is clamped at 0 above, so the bar never scales negative.
-			float healthPercent = (float)HP / (float)maxHP;
+			float healthPercent = (float)HP / maxHP;
 			HPBar.transform.localScale = new Vector3(healthPercent, HPBar.transform.localScale.y, HPBar.transform.localScale.z);
 		}
 	}
@@ -591,7 +591,7 @@ public class Character : MonoBehaviour
 		{
 			HP = maxHP;
 		}
-		float healthPercent = (float)HP / (float)maxHP;
+		float healthPercent = (float)HP / maxHP;
 		HPBar.transform.localScale = new Vector3(healthPercent, HPBar.transform.localScale.y, HPBar.transform.localScale.z);
 	}
 

@@ -209,7 +209,7 @@ public class Devil : Enemy
 		}
 
 		cloudPosition += Vector3.back + Vector3.up * 0.5f;
-		GameObject cloud = Instantiate (spawnCloud, cloudPosition, Quaternion.Euler (0,180,0)) as GameObject;
+		GameObject cloud = Instantiate (spawnCloud, cloudPosition, Quaternion.Euler (0,180,0));
 		gameManager.DestroyObject (cloud, cloud.GetComponent<ParticleSystem> ().main.duration);
 	} 
 
@@ -278,7 +278,7 @@ public class Devil : Enemy
 	public override void OnDie () 
 	{					
 		// Spawns a burst of smoke on death
-		GameObject deathParticles = Instantiate (this.deathParticles, transform.position + Vector3.up, Quaternion.Euler (0, 180, 0)) as GameObject;
+		GameObject deathParticles = Instantiate (this.deathParticles, transform.position + Vector3.up, Quaternion.Euler (0, 180, 0));
 		gameManager.DestroyObject (deathParticles, deathParticles.GetComponent<ParticleSystem> ().main.duration);
 		if (gameManager.gameState == "Playing")
 			FindObjectOfType<Achievements> ().UnlockAchievement ("ACHIEVEMENT_ID_DEVIL");

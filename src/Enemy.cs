@@ -209,7 +209,7 @@ public class Enemy : MonoBehaviour {
 
 	protected void SpawnCoin()
 	{
-		GameObject go = (GameObject)Instantiate (coinPrefab, transform.position, Quaternion.identity);
+		GameObject go = Instantiate (coinPrefab, transform.position, Quaternion.identity);
 		PickUp p = go.GetComponent<PickUp> ();
 		if (p != null) {
 			p.amount = coinsAmount;

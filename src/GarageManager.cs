@@ -1131,7 +1131,7 @@ public class GarageManager : MonoBehaviour
             // Bar fill is XP within the level divided by that level's requirement, so 50 of 200
             // gives 0.25. Past the last table entry the requirement is 0 and the bar is full.
             int levelXP = GetLevelXP(currentCharacter);
-            float size = levelXP > 0 ? (float)GetCharacterLevelXP(currentCharacter) / (float)levelXP : 1;
+            float size = levelXP > 0 ? (float)GetCharacterLevelXP(currentCharacter) / levelXP : 1;
             Vector3 levelSize = new Vector3(size, 1, 1);
 
             squadSlots[selectedSquadSlot].heroLevel.text = levelText;

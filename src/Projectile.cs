@@ -266,7 +266,7 @@ public class Projectile : MonoBehaviour
 		}
 
 		GameObject hitParticles = Instantiate (this.hitParticles, new Vector3 (transform.position.x, transform.position.y, -1f), 
-						Quaternion.Euler (this.hitParticles.transform.eulerAngles)) as GameObject;
+						Quaternion.Euler (this.hitParticles.transform.eulerAngles));
 
 		spriteRenderer.enabled = false;
 		boxCollider.enabled = false;
@@ -315,7 +315,7 @@ public class Projectile : MonoBehaviour
 		hit = true;
 
 		GameObject hitParticles = Instantiate (this.hitParticles, new Vector3 (transform.position.x, transform.position.y, -1f), 
-						Quaternion.Euler (this.hitParticles.transform.eulerAngles)) as GameObject;
+						Quaternion.Euler (this.hitParticles.transform.eulerAngles));
 		
 		spriteRenderer.enabled = false;
 		rigidBody.velocity = Vector3.zero;
@@ -399,7 +399,7 @@ public class Projectile : MonoBehaviour
 			}
 
 			GameObject hitParticles = Instantiate (this.hitParticles, new Vector3 (transform.position.x, transform.position.y, -1f), 
-							Quaternion.Euler (this.hitParticles.transform.eulerAngles)) as GameObject;
+							Quaternion.Euler (this.hitParticles.transform.eulerAngles));
 			Destroy (hitParticles, hitParticles.GetComponent<ParticleSystem> ().main.duration);
 
 			//non-piercing projectiles (and any projectile hitting the Devil) stop here

@@ -89,7 +89,7 @@ public class RocketZombie : Enemy
 		//Spawns a cloud on death and destroys it after its particles are played out
 		GameObject deathParticles = Instantiate (this.deathParticles, 
 			transform.position + Vector3.up, 
-			Quaternion.Euler (0, 180, 0)) as GameObject;
+			Quaternion.Euler (0, 180, 0));
 		gameManager.DestroyObject (deathParticles, deathParticles.GetComponent<ParticleSystem> ().main.duration);
 		if(gameManager.gameState == "Playing")
 			FindObjectOfType<Achievements> ().IncrementAchievement ("ACHIEVEMENT_ID_ROCKET_ZOMBIE");

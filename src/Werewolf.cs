@@ -17,7 +17,7 @@ public class Werewolf : Enemy {
 		Initialize();
 		jumpingCollider.enabled = false;
 		eyeBone = skelAnimation.skeleton.FindBone("EYE");
-		tracer = (GameObject)Instantiate(tracerPrefab, transform.TransformPoint(new Vector3(eyeBone.WorldX, eyeBone.WorldY, 0)), Quaternion.identity);
+		tracer = Instantiate(tracerPrefab, transform.TransformPoint(new Vector3(eyeBone.WorldX, eyeBone.WorldY, 0)), Quaternion.identity);
 		shadow = transform.GetChild(1).transform.gameObject;
 		// The shadow is unparented so it stays on the floor while the body jumps, which is why
 		// OnDie destroys it on its own.
@@ -103,7 +103,7 @@ public class Werewolf : Enemy {
 	}
 
 	public override void OnDie () {
-		GameObject dPrefab = (GameObject)Instantiate(deathParticles, transform.position + Vector3.up * 1.5f, Quaternion.Euler(0, 180, 0));
+		GameObject dPrefab = Instantiate(deathParticles, transform.position + Vector3.up * 1.5f, Quaternion.Euler(0, 180, 0));
 		gameManager.DestroyObject(dPrefab, dPrefab.GetComponent<ParticleSystem>().main.duration);
 		Destroy(shadow);
 		Destroy(tracer);

@@ -90,7 +90,7 @@ public class Zombie : Enemy {
 		Vector3 pos = transform.TransformPoint(new Vector3(headBone.WorldX, headBone.WorldY, 0));
 		// The burst sits 0.65 units above the head bone.
 		pos += Vector3.up * 0.65f;
-		GameObject particles = (GameObject)Instantiate(pumpkinExplosionFX, pos, Quaternion.identity);
+		GameObject particles = Instantiate(pumpkinExplosionFX, pos, Quaternion.identity);
 		particles.GetComponent<ParticleSystem>().startColor = pumpkinExplosionColor;
 		gameManager.DestroyObject(particles, particles.GetComponent<ParticleSystem>().main.duration);
 		Spine.Unity.SkeletonRenderer skeletonRenderer = GetComponent<Spine.Unity.SkeletonRenderer>();
@@ -137,7 +137,7 @@ public class Zombie : Enemy {
 			throwAngle += 1.5f;
 		}
 		for (int i = 0; i < deathGibs.Length; ++i) {
-			GameObject gib = (GameObject)Instantiate(deathGibs[i], transform.position, Quaternion.identity);
+			GameObject gib = Instantiate(deathGibs[i], transform.position, Quaternion.identity);
 			Rigidbody2D gibBody = gib.GetComponent<Rigidbody2D>();
 			// Gibs 2 and 3 are thrown lower and spin slower than the rest. Gib 3 gets its speed
 			// before its extra step, gib 2 after.
@@ -167,7 +167,7 @@ public class Zombie : Enemy {
 		// so they scroll with the level.
 		if (!spawnHalf && eventString == "spawnLegs") {
 			Vector3 spawnPos = transform.position + new Vector3(1.35f, 0.15f);
-			GameObject legs = (GameObject)Instantiate(legsPrefab, spawnPos, Quaternion.identity);
+			GameObject legs = Instantiate(legsPrefab, spawnPos, Quaternion.identity);
 			legs.transform.SetParent(FindObjectOfType<BGManager>().groundObjects.transform);
 		}
 	}
