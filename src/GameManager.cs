@@ -140,7 +140,7 @@ public class GameManager : MonoBehaviour
             healthFX = new List<ParticleSystem>();
         }
 
-        int duckBufferCount, ratBufferCount, fireflyBufferCount, XPBuffer;
+        int weaponUpgrade, healthUpgrade, speedUpgrade, heroXP;
         
         GameObject tempChar = null;
 
@@ -234,20 +234,20 @@ public class GameManager : MonoBehaviour
             // Per-hero save string is ten digits: three two-digit upgrade counts stored plus 10,
             // then XP stored plus 1000. Default "1010101000" decodes to counts 0, 0, 0 and XP 0.
             charString = PlayerPrefs.GetString("Char" + charId, "1010101000");
-            duckBufferCount = int.Parse(charString.Substring(0, 2)) - 10;
-            ratBufferCount = int.Parse(charString.Substring(2, 2)) - 10;
-            fireflyBufferCount = int.Parse(charString.Substring(4, 2)) - 10;
-            XPBuffer = int.Parse(charString.Substring(6, 4)) - 1000;
+            weaponUpgrade = int.Parse(charString.Substring(0, 2)) - 10;
+            healthUpgrade = int.Parse(charString.Substring(2, 2)) - 10;
+            speedUpgrade = int.Parse(charString.Substring(4, 2)) - 10;
+            heroXP = int.Parse(charString.Substring(6, 4)) - 1000;
             // spawnedCount is only built up here and in the later blocks, never read in this
             // method.
-            if (duckBufferCount > 1)
+            if (weaponUpgrade > 1)
             {
                 spawnedCount += 1;
             }
 
             tempCharacter = tempChar.GetComponent<Character>();
             player = tempCharacter;
-            player.LoadUpgrades(duckBufferCount, ratBufferCount, fireflyBufferCount, GetLevel(XPBuffer));
+            player.LoadUpgrades(weaponUpgrade, healthUpgrade, speedUpgrade, GetLevel(heroXP));
             // Each squad slot owns the matching death light; it is unparented so it stays put in
             // world space at the hero's x.
             player.deathLight = deathLights[0];
@@ -325,11 +325,11 @@ public class GameManager : MonoBehaviour
             if (tempChar)
             {
                 charString = PlayerPrefs.GetString("Char" + charId, "1010101000");
-                duckBufferCount = int.Parse(charString.Substring(0, 2)) - 10;
-                ratBufferCount = int.Parse(charString.Substring(2, 2)) - 10;
-                fireflyBufferCount = int.Parse(charString.Substring(4, 2)) - 10;
-                XPBuffer = int.Parse(charString.Substring(6, 4)) - 1000;
-                if (duckBufferCount > 1)
+                weaponUpgrade = int.Parse(charString.Substring(0, 2)) - 10;
+                healthUpgrade = int.Parse(charString.Substring(2, 2)) - 10;
+                speedUpgrade = int.Parse(charString.Substring(4, 2)) - 10;
+                heroXP = int.Parse(charString.Substring(6, 4)) - 1000;
+                if (weaponUpgrade > 1)
                 {
                     spawnedCount += 1;
                 }
@@ -338,7 +338,7 @@ public class GameManager : MonoBehaviour
                 // player ends up pointing at the last hero spawned, the front-most one;
                 // CharacterDied steps it back as heroes fall.
                 player = tempCharacter;
-                player.LoadUpgrades(duckBufferCount, ratBufferCount, fireflyBufferCount, GetLevel(XPBuffer));
+                player.LoadUpgrades(weaponUpgrade, healthUpgrade, speedUpgrade, GetLevel(heroXP));
                 player.deathLight = deathLights[1];
                 deathLights[1].transform.SetParent(null);
                 deathLights[1].transform.position = new Vector3(player.transform.position.x, 7.1f, -1f);
@@ -408,18 +408,18 @@ public class GameManager : MonoBehaviour
             if (tempChar)
             {
                 charString = PlayerPrefs.GetString("Char" + charId, "1010101000");
-                duckBufferCount = int.Parse(charString.Substring(0, 2)) - 10;
-                ratBufferCount = int.Parse(charString.Substring(2, 2)) - 10;
-                fireflyBufferCount = int.Parse(charString.Substring(4, 2)) - 10;
-                XPBuffer = int.Parse(charString.Substring(6, 4)) - 1000;
-                if (duckBufferCount > 1)
+                weaponUpgrade = int.Parse(charString.Substring(0, 2)) - 10;
+                healthUpgrade = int.Parse(charString.Substring(2, 2)) - 10;
+                speedUpgrade = int.Parse(charString.Substring(4, 2)) - 10;
+                heroXP = int.Parse(charString.Substring(6, 4)) - 1000;
+                if (weaponUpgrade > 1)
                 {
                     spawnedCount += 1;
                 }
 
                 tempCharacter = tempChar.GetComponent<Character>();
                 player = tempCharacter;
-                player.LoadUpgrades(duckBufferCount, ratBufferCount, fireflyBufferCount, GetLevel(XPBuffer));
+                player.LoadUpgrades(weaponUpgrade, healthUpgrade, speedUpgrade, GetLevel(heroXP));
                 player.deathLight = deathLights[2];
                 deathLights[2].transform.SetParent(null);
                 deathLights[2].transform.position = new Vector3(player.transform.position.x, 7f, -1f);
@@ -934,10 +934,10 @@ public class GameManager : MonoBehaviour
         }
 
         // ShowRate counts down from 5 by one per win and stops at zero.
-        int start = PlayerPrefs.GetInt("ShowRate", 5);
-        if (start > 0)
+        int showRate = PlayerPrefs.GetInt("ShowRate", 5);
+        if (showRate > 0)
         {
-            PlayerPrefs.SetInt("ShowRate", start - 1);
+            PlayerPrefs.SetInt("ShowRate", showRate - 1);
         }
 
         SaveHeroesData();
@@ -1134,9 +1134,9 @@ public class GameManager : MonoBehaviour
     {
         int charId;
         string charString;
-        string duckCount;
-        string ratCount;
-        string fireflyCount;
+        string weaponUpgrade;
+        string healthUpgrade;
+        string speedUpgrade;
         int xp;
 
         string squad = PlayerPrefs.GetString("Squad", "10");
@@ -1148,25 +1148,25 @@ public class GameManager : MonoBehaviour
         // and 40 earned the tail becomes "1065"; stored XP stops at 8999 so the field keeps its
         // four digits and the fixed offsets line up.
         charString = PlayerPrefs.GetString("Char" + charId, "1010101000");
-        duckCount = charString.Substring(0, 2);
-        ratCount = charString.Substring(2, 2);
-        fireflyCount = charString.Substring(4, 2);
+        weaponUpgrade = charString.Substring(0, 2);
+        healthUpgrade = charString.Substring(2, 2);
+        speedUpgrade = charString.Substring(4, 2);
         xp = int.Parse(charString.Substring(6, 4)) - 1000;
 
         // XP earned since the last save is added to every squad member in full, not split between them.
-        PlayerPrefs.SetString("Char" + charId, duckCount + ratCount + fireflyCount + (Mathf.Min(xp + XP, 8999) + 1000).ToString());
+        PlayerPrefs.SetString("Char" + charId, weaponUpgrade + healthUpgrade + speedUpgrade + (Mathf.Min(xp + XP, 8999) + 1000).ToString());
 
         if (squad.Length > 2)
         {
             charId = int.Parse(squad.Substring(2, 2));
 
             charString = PlayerPrefs.GetString("Char" + charId, "1010101000");
-            duckCount = charString.Substring(0, 2);
-            ratCount = charString.Substring(2, 2);
-            fireflyCount = charString.Substring(4, 2);
+            weaponUpgrade = charString.Substring(0, 2);
+            healthUpgrade = charString.Substring(2, 2);
+            speedUpgrade = charString.Substring(4, 2);
             xp = int.Parse(charString.Substring(6, 4)) - 1000;
 
-            PlayerPrefs.SetString("Char" + charId, duckCount + ratCount + fireflyCount + (Mathf.Min(xp + XP, 8999) + 1000).ToString());
+            PlayerPrefs.SetString("Char" + charId, weaponUpgrade + healthUpgrade + speedUpgrade + (Mathf.Min(xp + XP, 8999) + 1000).ToString());
         }
 
         if (squad.Length > 4)
@@ -1174,12 +1174,12 @@ public class GameManager : MonoBehaviour
             charId = int.Parse(squad.Substring(4, 2));
 
             charString = PlayerPrefs.GetString("Char" + charId, "1010101000");
-            duckCount = charString.Substring(0, 2);
-            ratCount = charString.Substring(2, 2);
-            fireflyCount = charString.Substring(4, 2);
+            weaponUpgrade = charString.Substring(0, 2);
+            healthUpgrade = charString.Substring(2, 2);
+            speedUpgrade = charString.Substring(4, 2);
             xp = int.Parse(charString.Substring(6, 4)) - 1000;
 
-            PlayerPrefs.SetString("Char" + charId, duckCount + ratCount + fireflyCount + (Mathf.Min(xp + XP, 8999) + 1000).ToString());
+            PlayerPrefs.SetString("Char" + charId, weaponUpgrade + healthUpgrade + speedUpgrade + (Mathf.Min(xp + XP, 8999) + 1000).ToString());
         }
 
         // The run's XP is now stored, so a later save (the devil's end, then LevelDone) adds only what comes after.

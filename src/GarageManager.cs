@@ -1343,7 +1343,7 @@ public class GarageManager : MonoBehaviour
     /// </summary>
     void Play()
     {
-        string playerPrefs = string.Empty;
+        string squad = string.Empty;
         // Slots are written from slot 2 down, the same order LoadSquad reads. Each slot saves the
         // owned hero it keeps, even while it previews an unowned one.
         for (int i = 0; i < squadSlots.Length; i++)
@@ -1353,16 +1353,16 @@ public class GarageManager : MonoBehaviour
             {
                 if (characters[squadSlots[selectedSquadSlot].selectedCharacter].owned)
                 {
-                    playerPrefs += (squadSlots[selectedSquadSlot].selectedCharacter + 10).ToString();
+                    squad += (squadSlots[selectedSquadSlot].selectedCharacter + 10).ToString();
                 }
             }
         }
-        if (playerPrefs.Length == 0)
+        if (squad.Length == 0)
         {
             // An empty squad is saved as hero 0 so the squad string is never empty.
-            playerPrefs = "10";
+            squad = "10";
         }
-        PlayerPrefs.SetString("Squad", playerPrefs);
+        PlayerPrefs.SetString("Squad", squad);
 
         //update stats
         for (int i = 0; i < characters.Length; i++)

@@ -51,8 +51,8 @@ public class Gargoyle : Enemy {
 	
 	override public void ShootProjectile() {
 		float speed = 7f;
-		var arrayBone = skelAnimation.skeleton.FindBone("SHOT_SPAWN");
-		Vector3 spawnPosition = transform.TransformPoint(new Vector3(arrayBone.WorldX, arrayBone.WorldY, 0f));
+		var shotSpawnBone = skelAnimation.skeleton.FindBone("SHOT_SPAWN");
+		Vector3 spawnPosition = transform.TransformPoint(new Vector3(shotSpawnBone.WorldX, shotSpawnBone.WorldY, 0f));
 		GameObject spawnedProjectile = Instantiate(projectilePrefab, spawnPosition, Quaternion.identity);
 		float angle;
 		if (gameManager.gameState == "Playing") {
@@ -61,7 +61,7 @@ public class Gargoyle : Enemy {
 			// player.
 			angle = 180 + Mathf.Atan2(target.y, target.x) * Mathf.Rad2Deg ;
 		} else {
-			angle = arrayBone.WorldRotationX;
+			angle = shotSpawnBone.WorldRotationX;
 		}
 		spawnedProjectile.transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, angle));
 		// The Z part of the velocity has no effect on a 2D body.

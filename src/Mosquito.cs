@@ -85,15 +85,15 @@ public class Mosquito : Enemy {
 	
 	override public void ShootProjectile() {
 		float speed = 7f;
-		var arrayBone = skelAnimation.skeleton.FindBone("SHOT_SPAWN");
-		Vector3 spawnPosition = transform.TransformPoint(new Vector3(arrayBone.WorldX, arrayBone.WorldY, 0f));
+		var shotSpawnBone = skelAnimation.skeleton.FindBone("SHOT_SPAWN");
+		Vector3 spawnPosition = transform.TransformPoint(new Vector3(shotSpawnBone.WorldX, shotSpawnBone.WorldY, 0f));
 		GameObject spawnedProjectile = Instantiate(projectilePrefab, spawnPosition, Quaternion.identity);
 		float angle;
 		if (gameManager.gameState == "Playing") {
 			Vector2 target = spawnedProjectile.transform.position - gameManager.player.GetPosition();
 			angle = 180 + Mathf.Atan2(target.y, target.x) * Mathf.Rad2Deg ;
 		} else {
-			angle = arrayBone.WorldRotationX;
+			angle = shotSpawnBone.WorldRotationX;
 		}
 		spawnedProjectile.transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, angle));
 		spawnedProjectile.GetComponent<Rigidbody2D>().velocity = spawnedProjectile.transform.localRotation * new Vector3(speed, 0f, speed);

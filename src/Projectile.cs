@@ -61,8 +61,8 @@ public class Projectile : MonoBehaviour
 			//for Sniper arrow to  make the particle emitter rotate opposite to the arrow
 			if (name.Contains ("Sniper")) 
 			{
-				ParticleSystem PE = transform.GetChild (0).GetComponent<ParticleSystem> ();
-				PE.startRotation = Mathf.Deg2Rad * -transform.eulerAngles.z;
+				ParticleSystem emitter = transform.GetChild (0).GetComponent<ParticleSystem> ();
+				emitter.startRotation = Mathf.Deg2Rad * -transform.eulerAngles.z;
 			}
 			//for Rocket explodes without contact after RocketTimer
 			else if (name.Contains ("Rocket")) 
@@ -96,8 +96,8 @@ public class Projectile : MonoBehaviour
 			//Processes the "multiple projectiles" effect: the projectile in the list is spawned and the original destroyed
 			if (projectilesList.Length > 0)	//<-- If not empty, the original projectile will destroy itself and spawn the new one
 			{
-				GameObject hit = Instantiate (hitParticles, new Vector3 (transform.position.x, transform.position.y, -1), Quaternion.Euler (hitParticles.transform.eulerAngles));
-				Destroy (hit, hit.GetComponent<ParticleSystem> ().main.duration);
+				GameObject particles = Instantiate (hitParticles, new Vector3 (transform.position.x, transform.position.y, -1), Quaternion.Euler (hitParticles.transform.eulerAngles));
+				Destroy (particles, particles.GetComponent<ParticleSystem> ().main.duration);
 
 				// Spawns a new random projectile from the projectile list
 				GameObject newProj = Instantiate (projectilesList [Random.Range (0, projectilesList.Length)], transform.position, transform.rotation);

@@ -65,8 +65,7 @@ public class RocketZombie : Enemy
 	{
 		Vector2 distance = gameManager.player.GetPosition () - transform.position;
 		// Adding 180 degrees points the sprite's facing along the way to the player.
-		float PA = 180f + Mathf.Atan2 (distance.y, distance.x) * Mathf.Rad2Deg;
-		targetRotation = PA;
+		targetRotation = 180f + Mathf.Atan2 (distance.y, distance.x) * Mathf.Rad2Deg;
 	}
 
 	public override void ProcessAttack () 

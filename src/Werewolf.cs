@@ -103,8 +103,8 @@ public class Werewolf : Enemy {
 	}
 
 	public override void OnDie () {
-		GameObject dPrefab = Instantiate(deathParticles, transform.position + Vector3.up * 1.5f, Quaternion.Euler(0, 180, 0));
-		gameManager.DestroyObject(dPrefab, dPrefab.GetComponent<ParticleSystem>().main.duration);
+		GameObject particles = Instantiate(deathParticles, transform.position + Vector3.up * 1.5f, Quaternion.Euler(0, 180, 0));
+		gameManager.DestroyObject(particles, particles.GetComponent<ParticleSystem>().main.duration);
 		Destroy(shadow);
 		Destroy(tracer);
 	}

@@ -128,13 +128,13 @@ public class Zombie : Enemy {
 		// Gibs start with a horizontal speed between -4 and -3.5, turned right about half the time
 		// (the check is <= 50 out of 0 to 99) or moved 1.5 toward the right otherwise. Each gib
 		// then starts further along that side than the one before.
-		float throwAngle = UnityEngine.Random.Range(-4, -3.5f);
+		float velX = UnityEngine.Random.Range(-4, -3.5f);
 		float throwMultiplier = 1;
 		if (UnityEngine.Random.Range(0, 100) <= 50) {
 			throwMultiplier = -1;
-			throwAngle *= throwMultiplier;
+			velX *= throwMultiplier;
 		} else {
-			throwAngle += 1.5f;
+			velX += 1.5f;
 		}
 		for (int i = 0; i < deathGibs.Length; ++i) {
 			GameObject gib = Instantiate(deathGibs[i], transform.position, Quaternion.identity);
@@ -142,18 +142,18 @@ public class Zombie : Enemy {
 			// Gibs 2 and 3 are thrown lower and spin slower than the rest. Gib 3 gets its speed
 			// before its extra step, gib 2 after.
 			if (i == 2) {
-				throwAngle += UnityEngine.Random.Range(0.6f, 1) * throwMultiplier;
-				gibBody.velocity = new Vector3(throwAngle, UnityEngine.Random.Range(5.5f, 6));
+				velX += UnityEngine.Random.Range(0.6f, 1) * throwMultiplier;
+				gibBody.velocity = new Vector3(velX, UnityEngine.Random.Range(5.5f, 6));
 				gibBody.angularVelocity = UnityEngine.Random.Range(-600f, -500f);
 			} else if (i == 3) {
-				gibBody.velocity = new Vector3(throwAngle, UnityEngine.Random.Range(6.5f, 7));
+				gibBody.velocity = new Vector3(velX, UnityEngine.Random.Range(6.5f, 7));
 				gibBody.angularVelocity = UnityEngine.Random.Range(-800f, -500f);
-				throwAngle += UnityEngine.Random.Range(0.6f, 1) * throwMultiplier;
+				velX += UnityEngine.Random.Range(0.6f, 1) * throwMultiplier;
 			} else {
-				gibBody.velocity = new Vector3(throwAngle, UnityEngine.Random.Range(7f, 8f));
+				gibBody.velocity = new Vector3(velX, UnityEngine.Random.Range(7f, 8f));
 				gibBody.angularVelocity = UnityEngine.Random.Range(-1000f, -500f);
 			}
-			throwAngle += UnityEngine.Random.Range(0.6f, 1) * throwMultiplier;
+			velX += UnityEngine.Random.Range(0.6f, 1) * throwMultiplier;
 			Destroy(gib, 2);
 		}
 		// The achievement only counts kills made while the state is "Playing".
