@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class CameraSetup : MonoBehaviour {
 
-    public CameraSetup()
-    {
-    }
-
 	// Use this for initialization
 	void Start () {
         Camera cam = Camera.main;

@@ -69,7 +69,7 @@ public class GameManager : MonoBehaviour
             for (int j = 0; j < 5; j++)
             {
                 GameObject tempEnemy = Instantiate(enemies[i], pos, Quaternion.identity);
-                Destroy(tempEnemy.gameObject);
+                Destroy(tempEnemy);
             }
         }
 
@@ -143,8 +143,6 @@ public class GameManager : MonoBehaviour
         int weaponUpgrade, healthUpgrade, speedUpgrade, heroXP;
         
         GameObject tempChar = null;
-
-        Character tempCharacter;
 
         // Squad is a run of two-digit hero ids; the first pair is the lead hero placed at the
         // back, and the default "10" gives a one-hero squad of id 10.
@@ -227,8 +225,6 @@ public class GameManager : MonoBehaviour
             tempChar = Instantiate(characters[11], new Vector3(-8.24f, -3.85f, -0.1f), Quaternion.identity);
         }
 
-        int spawnedCount = 0;
-
         if (tempChar)
         {
             // Per-hero save string is ten digits: three two-digit upgrade counts stored plus 10,
@@ -238,15 +234,7 @@ public class GameManager : MonoBehaviour
             healthUpgrade = int.Parse(charString.Substring(2, 2)) - 10;
             speedUpgrade = int.Parse(charString.Substring(4, 2)) - 10;
             heroXP = int.Parse(charString.Substring(6, 4)) - 1000;
-            // spawnedCount is only built up here and in the later blocks, never read in this
-            // method.
-            if (weaponUpgrade > 1)
-            {
-                spawnedCount += 1;
-            }
-
-            tempCharacter = tempChar.GetComponent<Character>();
-            player = tempCharacter;
+            player = tempChar.GetComponent<Character>();
             player.LoadUpgrades(weaponUpgrade, healthUpgrade, speedUpgrade, GetLevel(heroXP));
             // Each squad slot owns the matching death light; it is unparented so it stays put in
             // world space at the hero's x.
@@ -265,7 +253,6 @@ public class GameManager : MonoBehaviour
         {
             // Each extra hero pushes the enemies' attack line 1.8 further; CharacterDied pulls it
             // back by the same amount.
-            spawnedCount += 3;
             spawner.UpdateAttackPosition(1.8f);
 
             // Reads the id at the current index, then steps back two so the third block reads the
@@ -329,15 +316,9 @@ public class GameManager : MonoBehaviour
                 healthUpgrade = int.Parse(charString.Substring(2, 2)) - 10;
                 speedUpgrade = int.Parse(charString.Substring(4, 2)) - 10;
                 heroXP = int.Parse(charString.Substring(6, 4)) - 1000;
-                if (weaponUpgrade > 1)
-                {
-                    spawnedCount += 1;
-                }
-
-                tempCharacter = tempChar.GetComponent<Character>();
                 // player ends up pointing at the last hero spawned, the front-most one;
                 // CharacterDied steps it back as heroes fall.
-                player = tempCharacter;
+                player = tempChar.GetComponent<Character>();
                 player.LoadUpgrades(weaponUpgrade, healthUpgrade, speedUpgrade, GetLevel(heroXP));
                 player.deathLight = deathLights[1];
                 deathLights[1].transform.SetParent(null);
@@ -351,7 +332,6 @@ public class GameManager : MonoBehaviour
         //Third char
         if (index >= 0)
         {
-            spawnedCount += 3;
             spawner.UpdateAttackPosition(1.8f);
 
             charId = int.Parse(squad.Substring(index, 2));
@@ -412,13 +392,7 @@ public class GameManager : MonoBehaviour
                 healthUpgrade = int.Parse(charString.Substring(2, 2)) - 10;
                 speedUpgrade = int.Parse(charString.Substring(4, 2)) - 10;
                 heroXP = int.Parse(charString.Substring(6, 4)) - 1000;
-                if (weaponUpgrade > 1)
-                {
-                    spawnedCount += 1;
-                }
-
-                tempCharacter = tempChar.GetComponent<Character>();
-                player = tempCharacter;
+                player = tempChar.GetComponent<Character>();
                 player.LoadUpgrades(weaponUpgrade, healthUpgrade, speedUpgrade, GetLevel(heroXP));
                 player.deathLight = deathLights[2];
                 deathLights[2].transform.SetParent(null);

@@ -777,7 +777,7 @@ public class GarageManager : MonoBehaviour
             coin.GetComponent<CircleCollider2D>().enabled = false;
             coin.GetComponent<SpriteRenderer>().sortingOrder = 101;
             coinRB = coin.GetComponent<Rigidbody2D>();
-            coinRB.velocity = new Vector3(UnityEngine.Random.Range(-2f, -1), UnityEngine.Random.Range(8f, 10f)); ;
+            coinRB.velocity = new Vector3(UnityEngine.Random.Range(-2f, -1), UnityEngine.Random.Range(8f, 10f));
             coinRB.gravityScale = 3;
             Destroy(coin, 2);
         }
@@ -787,7 +787,7 @@ public class GarageManager : MonoBehaviour
             coin.GetComponent<CircleCollider2D>().enabled = false;
             coin.GetComponent<SpriteRenderer>().sortingOrder = 101;
             coinRB = coin.GetComponent<Rigidbody2D>();
-            coinRB.velocity = new Vector3(UnityEngine.Random.Range(-.5f, .5f), UnityEngine.Random.Range(8f, 10f)); ;
+            coinRB.velocity = new Vector3(UnityEngine.Random.Range(-.5f, .5f), UnityEngine.Random.Range(8f, 10f));
             coinRB.gravityScale = 3;
             Destroy(coin, 2);
         }
@@ -797,7 +797,7 @@ public class GarageManager : MonoBehaviour
             coin.GetComponent<CircleCollider2D>().enabled = false;
             coin.GetComponent<SpriteRenderer>().sortingOrder = 101;
             coinRB = coin.GetComponent<Rigidbody2D>();
-            coinRB.velocity = new Vector3(UnityEngine.Random.Range(1f, 2), UnityEngine.Random.Range(8f, 10f)); ;
+            coinRB.velocity = new Vector3(UnityEngine.Random.Range(1f, 2), UnityEngine.Random.Range(8f, 10f));
             coinRB.gravityScale = 3;
             Destroy(coin, 2);
         }

@@ -135,9 +135,9 @@ public class Politician : Enemy {
                     }
 
                     Vector2 direction = rotationPoint.transform.position - flightTarget;
-                    // Converts the direction to degrees (57.29578 = 180/π) and adds 90 so it
-                    // matches the z angle at which transform.up points at the target.
-                    angleToFlightTarget = 90f + Mathf.Atan2(direction.y, direction.x) * 57.29578f;
+                    // Converts the direction to degrees and adds 90 so it matches the z angle at
+                    // which transform.up points at the target.
+                    angleToFlightTarget = 90f + Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
 
 
                 }

@@ -285,7 +285,7 @@ public class Spawner : MonoBehaviour {
 	}
 	
 	public void ToggleSpawning(bool active) {
-		spawning = (active == true);
+		spawning = active;
 	}
 	
 	public void UpdateAttackPosition(float updateAmount) {
