@@ -360,7 +360,7 @@ public class Character : MonoBehaviour
 		}
 		// 180 + atan2 of (muzzle - target) gives the angle from muzzle to target. It is used only
 		// by the Doctor, since other heroes take the muzzle bone rotation.
-		float bulletChildAngle = 180f + Mathf.Atan2(deltaPosition.y, deltaPosition.x) * Mathf.Rad2Deg 
+		float bulletAngle = 180f + Mathf.Atan2(deltaPosition.y, deltaPosition.x) * Mathf.Rad2Deg 
 			+ Random.Range(-bulletSpread, bulletSpread) + shotAngleOffset;
 		if (skelAnimation.AnimationName.Contains("UVOD_ANIM"))
 		{
@@ -371,30 +371,30 @@ public class Character : MonoBehaviour
 			if (!Input.GetMouseButton(0))
 			{
 				// An untargeted Doctor shot is thrown at a fixed 5 degrees.
-				bulletChildAngle = 5;
+				bulletAngle = 5;
 			}
-			createdBullet.transform.rotation = Quaternion.Euler(0, 0, bulletChildAngle);
+			createdBullet.transform.rotation = Quaternion.Euler(0, 0, bulletAngle);
 		}
 		else if (name.Contains("Artillery"))
         {
-			bulletChildAngle = -90;
-			createdBullet.transform.rotation = Quaternion.Euler(0, 0, bulletChildAngle);
+			bulletAngle = -90;
+			createdBullet.transform.rotation = Quaternion.Euler(0, 0, bulletAngle);
 		}
 		else
         {
 			createdBullet.transform.rotation = Quaternion.Euler(0, 0, weaponMuzzleBone.WorldRotationX + shotAngleOffset);
 		}
-		var bulletChild = createdBullet.GetComponent<Rigidbody2D>();
+		var bulletRb = createdBullet.GetComponent<Rigidbody2D>();
 		// The z component has no effect on a 2D body, so speed comes from bulletSpeed along the
 		// rotated x axis.
-		bulletChild.velocity = createdBullet.transform.localRotation * new Vector3(bulletSpeed, 0, bulletSpeed);
+		bulletRb.velocity = createdBullet.transform.localRotation * new Vector3(bulletSpeed, 0, bulletSpeed);
 
 		if (name.Contains("Doctor"))
 		{
-			// This change to bulletChildAngle comes after the rotation has been applied, so it
+			// This change to bulletAngle comes after the rotation has been applied, so it
 			// does not affect the shot.
-			bulletChildAngle += 90;
-			bulletChild.angularVelocity = 500;
+			bulletAngle += 90;
+			bulletRb.angularVelocity = 500;
 		}
 
 		if (bulletCasePrefab)
@@ -447,11 +447,11 @@ public class Character : MonoBehaviour
 		else
 		{
 			Vector2 deltaPosition = createdBullet.transform.position - targetPosition;
-			float bulletChildAngle = 180f + Mathf.Atan2(deltaPosition.y, deltaPosition.x) * Mathf.Rad2Deg
+			float bulletAngle = 180f + Mathf.Atan2(deltaPosition.y, deltaPosition.x) * Mathf.Rad2Deg
 				+ Random.Range(-bulletSpread, bulletSpread) + shotAngleOffset;
 			createdBullet.transform.rotation = Quaternion.Euler(0, 0, weaponMuzzleBone.WorldRotationX + shotAngleOffset);
-			var bulletChild = createdBullet.GetComponent<Rigidbody2D>();
-			bulletChild.velocity = Vector3.zero;
+			var bulletRb = createdBullet.GetComponent<Rigidbody2D>();
+			bulletRb.velocity = Vector3.zero;
 			Destroy(createdBullet, 0.1f);
 		}
 	}

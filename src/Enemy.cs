@@ -220,13 +220,13 @@ public class Enemy : MonoBehaviour {
 			}
 		}
 
-		float randomRange = UnityEngine.Random.Range(0.5f, 1f);
+		float velX = UnityEngine.Random.Range(0.5f, 1f);
 		// Range(0, 100) returns 0 to 99, so 51 of 100 values flip the coin left. Its x speed is
 		// 0.5 to 1 either way, with y fixed at 5.
 		if (UnityEngine.Random.Range (0, 100) <= 50) {
-			randomRange = randomRange * -1;
+			velX = velX * -1;
 		}
-		go.GetComponent<Rigidbody2D> ().velocity = new Vector3 (randomRange, 5, 0);
+		go.GetComponent<Rigidbody2D> ().velocity = new Vector3 (velX, 5, 0);
 	}
 
 	public virtual void OnDie()
